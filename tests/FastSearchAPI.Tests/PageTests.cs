@@ -15,6 +15,7 @@ public class PageTests : IClassFixture<WebApplicationFactory<Program>>
     [Theory]
     [InlineData("/", "<title>Home page</title>", "Welcome")]
     [InlineData("/Privacy", "<title>Privacy Policy</title>", "privacy policy")]
+    [InlineData("/search", "<title>Search</title>", "<textarea name=\"filePaths\"")]
     public async Task PageOpensInsideLayout(string url, string title, string text)
     {
         var response = await _factory.CreateClient().GetAsync(url);

@@ -1,0 +1,10 @@
+using Microsoft.AspNetCore.Mvc.RazorPages;
+
+namespace FastSearchAPI.Pages;
+
+public class SearchModel : PageModel
+{
+    public void OnGet()
+    {
+    }
+}

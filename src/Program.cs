@@ -49,13 +49,15 @@ public class Program
                         try
                         {
                             var fileContent = await File.ReadAllLinesAsync(filePath, ct);
+                            var rawBytes = await File.ReadAllBytesAsync(filePath, ct);
                             Func<string, string> stripBuffer = s => System.Text.RegularExpressions.Regex.Replace(s, "<.*?>", string.Empty);
                             var lineOffsets = new long[fileContent.Length];
-                            long bytePosition = 0;
+                            long bytePosition = rawBytes.AsSpan().StartsWith(System.Text.Encoding.UTF8.Preamble) ? System.Text.Encoding.UTF8.Preamble.Length : 0;
                             for (var i = 0; i < fileContent.Length; i++)
                             {
                                 lineOffsets[i] = bytePosition;
-                                bytePosition += System.Text.Encoding.UTF8.GetByteCount(fileContent[i]) + 1; // +1 for newline
+                                bytePosition += System.Text.Encoding.UTF8.GetByteCount(fileContent[i]);
+                                bytePosition += bytePosition + 1 < rawBytes.Length && rawBytes[bytePosition] == '\r' && rawBytes[bytePosition + 1] == '\n' ? 2 : 1; // CRLF or a one-byte newline
                             }
 
                             // Process lines in parallel for large files

@@ -30,7 +30,7 @@ public class SearchApiTests : IClassFixture<WebApplicationFactory<Program>>, IDi
     public async Task SearchFindsMatchingLinesAcrossPatterns()
     {
         var one = "alpha\nHello WORLD\nsay <b>wor</b>ld ok\nworld again\n";
-        var two = "é ü\n<p>The World</p>\n";
+        var two = "\uFEFFé ü\r\n<p>The World</p>\r\n";
         var onePath = Write("a/one.txt", one);
         Write("a/none.txt", "nothing here\n");
         var twoPath = Write("b/two.html", two);

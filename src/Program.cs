@@ -50,7 +50,7 @@ public class Program
                         {
                             var fileContent = await File.ReadAllLinesAsync(filePath, ct);
                             var rawBytes = await File.ReadAllBytesAsync(filePath, ct);
-                            Func<string, string> stripBuffer = s => System.Text.RegularExpressions.Regex.Replace(s, "<.*?>", string.Empty);
+                            Func<string, string> stripHtmlTags = s => System.Text.RegularExpressions.Regex.Replace(s, "<.*?>", string.Empty);
                             var lineOffsets = new long[fileContent.Length];
                             long bytePosition = rawBytes.AsSpan().StartsWith(System.Text.Encoding.UTF8.Preamble) ? System.Text.Encoding.UTF8.Preamble.Length : 0;
                             for (var i = 0; i < fileContent.Length; i++)
@@ -69,7 +69,7 @@ public class Program
                                 async (item, ct) =>
                                 {
                                     var (line, index) = item;
-                                    var cleanLine = stripBuffer(line);
+                                    var cleanLine = stripHtmlTags(line);
                                     
                                     if (cleanLine.Contains(request.SearchText, StringComparison.OrdinalIgnoreCase))
                                     {

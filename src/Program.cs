@@ -44,7 +44,6 @@ public class Program
                     await Parallel.ForEachAsync(matchingFiles, new ParallelOptions { MaxDegreeOfParallelism = Environment.ProcessorCount }, async (filePath, ct) =>
                     {
                         var fileResult = new FileSearchResult { FilePath = filePath };
-                        var matches = new List<SearchResultItem>();
 
                         try
                         {
@@ -83,7 +82,7 @@ public class Program
                                 }
                             );
 
-                            matches = lineMatches.OrderBy(m => m.LineNumber)
+                            var matches = lineMatches.OrderBy(m => m.LineNumber)
                                                .Take(request.MaxMatchesPerFile ?? int.MaxValue)
                                                .ToList();
                             
